@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ImageSwitcher : MonoBehaviour {
+  
+  void Start () {
+  }
+  
+  void Update () {
+  }
+}
