@@ -83,7 +83,7 @@ public class Canvaser : MonoBehaviour {
   public void BuyCredits() {
     RequestManager.Instance.ToWeb = true;
     // Email and name are escaped so that special characters cannot break the query string.
-    Process.Start("http://credits-portal.example/site/start?email=" + Uri.EscapeDataString(PlayerPrefs.GetString("Email")) + "&name=" + Uri.EscapeDataString(PlayerPrefs.GetString("Name")));
+    Application.OpenURL("http://credits-portal.example/site/start?email=" + Uri.EscapeDataString(PlayerPrefs.GetString("Email")) + "&name=" + Uri.EscapeDataString(PlayerPrefs.GetString("Name")));
   }
 
   private void OnApplicationQuit() {

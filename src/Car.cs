@@ -17,7 +17,7 @@ public class Car : MonoBehaviour {
   }
 
   public void Reset() {
-    transform.position = CarsRoad.StartPosition + TestController.Instance.CarOffset;
+    transform.position = CarsRoad.StartPosition + CarsTestController.Instance.CarOffset;
   }
 
 }

@@ -88,6 +88,7 @@ public class ChatClient : MonoBehaviour {
   // Client function
   public void SendChatMessage() {
     var msg = new ChatMessageMsg();
+    msg.Message = _sendTextInput.text;
     _sendTextInput.text = "";
 
     _client.Send((short)MessageType.Message, msg);

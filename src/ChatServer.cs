@@ -68,6 +68,7 @@ public class ChatServer : MonoBehaviour {
 
   // Server handler
   private void OnMessageReceived(NetworkMessage netMes) {
+    AddMessageToChat(netMes.ReadMessage<ChatMessageMsg>().Message);
   }
 
   // Server handler

@@ -26,7 +26,7 @@ public class CountdownPanel : MonoBehaviour {
       Counter.text = counter.ToString();
     }
     if (SceneManager.GetActiveScene().name == "Cars") {
-      TestController.Instance.Restart();
+      CarsTestController.Instance.Restart();
     } else if (SceneManager.GetActiveScene().name == "Sound") {
       SoundTestController.Instance.Restart();
     } else if (SceneManager.GetActiveScene().name == "Objects") {

@@ -16,6 +16,9 @@ public class MainMenu : MonoBehaviour {
     Name.text = PlayerPrefs.GetString("Name");
     Credits.text = CreditString();
     SetButtons();
+    if (unfinishedTestIndex >= 0) {
+      UnfinishedPanel.SetActive(true);
+    }
     Platform = "Windows";
   }
 

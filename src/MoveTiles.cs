@@ -11,8 +11,8 @@ public class MoveTiles : MonoBehaviour {
   }
 
   private IEnumerator MoveRoad() {
-    while (TestController.Instance.Moving) {
-      yield return TestController.Instance.delay;
+    while (CarsTestController.Instance.Moving) {
+      yield return CarsTestController.Instance.delay;
       Move();
     }
   }
