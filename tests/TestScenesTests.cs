@@ -88,6 +88,11 @@ public class TestScenesTests : Game {
   public void LahyTutorialThenPointsInOrderAndTimeOffThePath() {
     LogIn("lahy@test", 1111);
     Do("click Lahy", "exit TutorialPoint1");
+    Input.MouseHeld = true;
+    Input.mousePosition = new Vector3(4, 5, 0);
+    Do("wait 0.02");
+    Input.MouseHeld = false;
+    Assert.Equal(5f, PointPath.Instance.transform.position.y);
     PointTestController test = PointTestController.Instance;
     Assert.False(test.TutorialControlPoints[1].Passed);
     Do("exit TutorialPoint0", "exit TutorialPoint1", "enter TutorialFinish");
