@@ -68,9 +68,7 @@ public class CalibrationMarks : MonoBehaviour {
         List<float> marks = new List<float>();
         string[] str = res.InnerText.Split(';');
         for (int i = 0; i < str.Length; i++) {
-          // float.Parse here uses the current culture, unlike the invariant parsing used for the
-          // stored string.
-          marks.Add(float.Parse(str[i]));
+          marks.Add(float.Parse(str[i], CultureInfo.InvariantCulture));
         }
         dict.Add(res.Name, marks);
       }

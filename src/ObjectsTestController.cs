@@ -114,7 +114,10 @@ public class ObjectsTestController : MonoBehaviour {
     StopCoroutine(CurrentCoroutine);
     int right = Tasks[currentTaskIndex].Check(TrafficLight, Car, RoadSign, Pedestrian, BicycleRider);
     // Five items are checked, so the shortfall from 5 counts as wrong.
+    RightAnswers += right;
     WrongAnswers += 5 - right;
+    Right.text = RightAnswers.ToString();
+    Wrong.text = WrongAnswers.ToString();
     SetTogglesInteractable(false);
     Tasks.RemoveAt(currentTaskIndex);
     OpenNextTask();

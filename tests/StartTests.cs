@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -75,6 +76,8 @@ public class StartTests : Game {
 
   [Fact]
   public void CalibratedMarkIsKeptAcrossStartsAndAnEmptyFieldChangesNothing() {
+    // The defaults load in a comma-decimal locale too.
+    CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
     Host.Start();
     Do("click Calibrate", "toggle OpenVCM");
     Assert.Equal("5", Get<InputField>("VCMPrecision1").text);
@@ -85,6 +88,7 @@ public class StartTests : Game {
     Host.Start();
     Do("click Calibrate", "toggle OpenVCM");
     Assert.Equal("6", Get<InputField>("VCMPrecision1").text);
+    CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
   }
 
   [Fact]

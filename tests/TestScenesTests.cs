@@ -51,6 +51,8 @@ public class TestScenesTests : Game {
       }
       wrong += mismatches.Count(mismatch => mismatch);
       Assert.Equal(wrong, test.WrongAnswers);
+      Assert.Equal((5 * (i + 1) - wrong).ToString(), Text("Right"));
+      Assert.Equal(wrong.ToString(), Text("Wrong"));
     }
     Assert.Equal(1 + new[] { 2, 5, 10 }.Count(mark => wrong <= mark), PlayerPrefs.GetInt("VCMResult"));
     Assert.True(Shown("ResultPanel"));
