@@ -114,8 +114,8 @@ public class ObjectsTestController : MonoBehaviour {
     StopCoroutine(CurrentCoroutine);
     int right = Tasks[currentTaskIndex].Check(TrafficLight, Car, RoadSign, Pedestrian, BicycleRider);
     // Five items are checked, so the shortfall from 5 counts as wrong.
-    RightAnswers += right;
     WrongAnswers += 5 - right;
+    RightAnswers += right;
     Right.text = RightAnswers.ToString();
     Wrong.text = WrongAnswers.ToString();
     SetTogglesInteractable(false);
