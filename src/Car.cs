@@ -11,9 +11,9 @@ public class Car : MonoBehaviour {
     Reset();
   }
 
-  public void MoveCar(float percenage) {
+  public void MoveCar(float percentage) {
     // Only x changes. For example, Borders (-2, 2) with 0.25 gives x = -1.
-    transform.position = new Vector3(CarsRoad.Borders.x + distance * percenage, transform.position.y, transform.position.z);
+    transform.position = new Vector3(CarsRoad.Borders.x + distance * percentage, transform.position.y, transform.position.z);
   }
 
   public void Reset() {
